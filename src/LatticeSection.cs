@@ -49,11 +49,11 @@ public class LatticeSection : ISection
     public override void SpawnObjects()
     {
         Vector2 startPos = new Vector2(gameManager.activePlayer.transform.position.x, GetHeight() / 2);
-        // Float loops centered on zero; the <= comparison relies on exact float sums, and drift
-        // can drop the last row or column.
-        for (float i = -((amountY - 1) / 2f) * spacingY; i <= ((amountY - 1) / 2f) * spacingY; i += spacingY)
+        // Float loops centered on zero; each bound lies half a spacing past the last row or column,
+        // so drift in the float sums cannot drop it.
+        for (float i = -((amountY - 1) / 2f) * spacingY; i <= (amountY / 2f) * spacingY; i += spacingY)
         {
-            for (float j = -((amountX - 1) / 2f) * spacingX; j <= ((amountX - 1) / 2f) * spacingX; j += spacingX)
+            for (float j = -((amountX - 1) / 2f) * spacingX; j <= (amountX / 2f) * spacingX; j += spacingX)
             {
                 HomeboundEnemy homeboundEnemy = Instantiate(homeboundEnemyPrefab, transform);
                 Vector2 randomness = new Vector2((Random.value - 0.5f) * spacingX, (Random.value - 0.5f) * spacingY) *

@@ -122,7 +122,7 @@ public class PlayerUserController : MonoBehaviour
 
 			if(cuePass)
 			{
-				gameManager.activeBall.GetComponent<BallController>().SetMotion(realInputDirection * passVelocity, reflection:true);
+				gameManager.activeBall.GetComponent<BallController>().SetMotion(realInputDirection * passVelocity, removeCurrentMotion:true);
 				// The player recoils against the pass direction so it does not run onto the passed
 				// ball.
 				GetComponent<Rigidbody2D>().velocity = GetComponent<Rigidbody2D>().velocity * 0.8f + (realInputDirection * -5.0f);
@@ -131,7 +131,7 @@ public class PlayerUserController : MonoBehaviour
 				gameManager.CashInCombo();
 
 				// Control moves to the support player on the side the ball was passed toward.
-				gameManager.KillActivePlayerAndActivateSupportPlayer(realInputDirection.x < 0.0f ? GameManager.WhichSupportPlayer.left : GameManager.WhichSupportPlayer.right);
+				gameManager.KillActivePlayerAndActivateSupportPlayer(realInputDirection.x < 0.0f ? GameManager.WhichSupportPlayer.Left : GameManager.WhichSupportPlayer.Right);
 
 				cuePass = false;
 			}
@@ -173,7 +173,7 @@ public class PlayerUserController : MonoBehaviour
 					}
 				}
 
-				gameManager.activeBall.GetComponent<BallController>().SetMotion(motion, reflection:true);
+				gameManager.activeBall.GetComponent<BallController>().SetMotion(motion, removeCurrentMotion:true);
 				// Touching the ball costs a share of speed, so dribbling is slower than running
 				// free.
 				GetComponent<Rigidbody2D>().velocity *= (1.0f - playerConstants.loseVelocityOnBallTouchFactor);

@@ -92,7 +92,7 @@ public class UpgradeScript : MonoBehaviour
     {
         disabled = true;
         // +0.2 equals two pips; it is saved so the gain persists.
-        gameManager.SetPlayerStat(statType, gameManager.GetPlayerStat(statType) + 0.2f, andSave:true);
+        gameManager.SetPlayerStat(statType, gameManager.GetPlayerStat(statType) + 0.2f, generatePlayerConstants:true);
         caption.color = new Color(0.5f, 1.0f, 1.0f, 0.75f);
         GetComponent<SpriteRenderer>().color = new Color(0.5f, 1.0f, 1.0f, 0.75f);
         SetStatPointSprites(GetStatPoints(), false, 1.0f);
