@@ -259,6 +259,7 @@ namespace UnityEngine
                     DestroyNow(component);
                 }
                 gameObject.transform.Attach(null);
+                gameObject.transform.destroyed = true;
             }
             if (obj is MonoBehaviour behaviour)
             {
