@@ -40,16 +40,16 @@ static class Game
     }
 
     /// <summary>
-    /// Starts a round with the keys held until the first touch, and gives the ball's speed after it.
+    /// Starts a round and runs it with the keys held until the first touch of the ball.
     /// </summary>
-    public static float FirstTouchSpeed(string held)
+    public static GameManager UntilFirstTouch(string held)
     {
         GameManager game = Start("");
         while (Times("sound playerTouchSound").Count == 0)
         {
             Program.Play(game, "0.02 " + held);
         }
-        return game.activeBall.GetComponent<Rigidbody2D>().velocity.magnitude;
+        return game;
     }
 
     public static void Near(Vector2 expected, Vector3 actual, float within = 0.01f)

@@ -57,8 +57,8 @@ public class JobTests
         Assert.All(touches.Zip(touches.Skip(1)), pair => Assert.True(pair.Second - pair.First > 0.35f));
         Assert.True(game.activeBall.transform.position.x > 5 && game.activeBall.transform.position.y > 5);
         Assert.True((game.activeBall.transform.position - game.activePlayer.transform.position).magnitude < 3);
-        Assert.Equal(10 * 1.18f, Game.FirstTouchSpeed("up sprint"), 3);
-        Assert.NotEqual(10 * 1.18f, Game.FirstTouchSpeed("up"), 3);
+        Assert.Equal(10 * 1.18f, Game.UntilFirstTouch("up sprint").activeBall.GetComponent<Rigidbody2D>().velocity.magnitude, 3);
+        Assert.NotEqual(10 * 1.18f, Game.UntilFirstTouch("up").activeBall.GetComponent<Rigidbody2D>().velocity.magnitude, 3);
     }
 
     [Fact]
@@ -274,7 +274,7 @@ public class JobTests
         Game.Near(byKeys, pad.activeBall.transform.position);
         Assert.True(byKeys.x < -3);
 
-        Assert.Equal(10 * 1.18f, Game.FirstTouchSpeed("touch 1550 150"), 3);
+        Assert.Equal(10 * 1.18f, Game.UntilFirstTouch("touch 1550 150").activeBall.GetComponent<Rigidbody2D>().velocity.magnitude, 3);
         GameManager buttons = Game.Start("1.5\n0.1 touch 1800 150\n1");
         Assert.Single(Game.Times("sound playerPassSound"));
     }
