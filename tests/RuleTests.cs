@@ -162,12 +162,19 @@ public class RuleTests
         district.HandleSections(1037);
         Assert.Equal(2, Game.All<ISection>(district.transform).Count);
         Assert.Equal(1048f, Game.All<ISection>(district.transform)[1].transform.position.y);
+        district.HandleSections(1057.5f);
+        Game.Play(game, "0.02");
+        Assert.Single(Game.All<UpgradeSection>(district.transform));
+        district.HandleSections(1058.5f);
+        Game.Play(game, "0.02");
+        Assert.Empty(Game.All<UpgradeSection>(district.transform));
         Assert.False(district.AllSectionsVisited());
 
         district.HandleSections(5000);
-        Assert.Equal(6, Game.All<ISection>(district.transform).Count);
+        Assert.Equal(5, Game.All<ISection>(district.transform).Count);
         Assert.True(district.AllSectionsVisited());
         Game.Play(game, "0.02");
+        district.HandleSections(10000);
         Assert.Empty(Game.All<ISection>(district.transform));
         Assert.Equal(1000f, district.CalculateHighestSectionTopY());
     }
@@ -243,11 +250,9 @@ public class RuleTests
     public void AnExplosiveIsArmedOnlyByItsFirstCall()
     {
         GameManager game = Game.Start("0.02");
-        HomeboundEnemy prefab = game.testDistrictPrefab.latticeSectionPrefab.homeboundEnemyPrefab;
-        HomeboundEnemy enemy = Game.Spawn(game, prefab, new Vector2(20, 5));
-        enemy.centerPoint = new Vector2(20, 5);
-        HomeboundEnemy other = Game.Spawn(game, prefab, new Vector2(25, 5));
-        other.centerPoint = new Vector2(25, 5);
+        ProjectileEnemy prefab = game.testDistrictPrefab.diagonalRainSectionPrefab.projectileEnemyPrefab;
+        ProjectileEnemy enemy = Game.Spawn(game, prefab, new Vector2(20, 5));
+        ProjectileEnemy other = Game.Spawn(game, prefab, new Vector2(25, 5));
 
         enemy.GetComponent<Explosive>().Explode(0.5f, 3);
         enemy.GetComponent<Explosive>().Explode(0, 20);
