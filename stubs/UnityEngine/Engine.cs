@@ -156,7 +156,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Print($"exception in {behaviour.GetType().Name}.{message}: {e.InnerException}");
+                Print($"exception in {behaviour.GetType().Name}.{message}: {e.InnerException.GetType().Name}: {e.InnerException.Message}");
             }
         }
 

@@ -55,7 +55,7 @@ namespace UnityEngine
                 copy.transform.position = position.Value;
                 copy.transform.rotation = rotation;
             }
-            foreach (var pair in copies.ToList())
+            foreach (var pair in copies)
             {
                 if (pair.Key is Component)
                 {
