@@ -14,9 +14,8 @@ public class FollowObject : MonoBehaviour {
 		if (subject.GetComponent<Rigidbody2D>() != null) {
 			targetPosition += (Vector3)subject.GetComponent<Rigidbody2D>().velocity * velocityInfluence;
 		}
-		// The interpolation factor scales with frame time; z is restored because the interpolation
-		// can shift depth.
-		transform.position = Vector3.Slerp(transform.position, targetPosition, Time.deltaTime * followSpeed);
+		// The interpolation factor scales with frame time; z is kept at the camera's own depth.
+		transform.position = Vector3.Lerp(transform.position, targetPosition, Time.deltaTime * followSpeed);
 		transform.position = new Vector3(transform.position[0], transform.position[1], zPos);
 	}
 }

@@ -69,9 +69,9 @@ public class HomeboundEnemy : Enemy
 
             if(distance < influenceDistance)
             {
-                // factor runs from 0 right at the ball to 1 at the edge, e.g. half distance gives
-                // about 0.59, so closer means more pull toward the ball.
-                float factor = Mathf.Pow(distance/influenceDistance, 0.75f);
+                // factor runs from 1 right at the ball to 0 at the edge, e.g. half distance gives
+                // about 0.41, so closer means more pull toward the ball.
+                float factor = 1.0f - Mathf.Pow(distance/influenceDistance, 0.75f);
                 movementDirection = ballPosition * factor + movementDirection * (1.0f - factor);
             }
         }

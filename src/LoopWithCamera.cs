@@ -13,7 +13,7 @@ public class LoopWithCamera : MonoBehaviour {
         // startPositionY.
         transform.position = new Vector3(
             Mathf.Round(playerCam.transform.position.x / textureSizeInUnits.x) * textureSizeInUnits.x,
-            Mathf.Round(Mathf.Max(startPositionY + spriteSizeInUnits.y / 2f, playerCam.transform.position.y) / textureSizeInUnits.y) * textureSizeInUnits.y,
+            Mathf.Max(startPositionY + spriteSizeInUnits.y / 2f, Mathf.Round(playerCam.transform.position.y / textureSizeInUnits.y) * textureSizeInUnits.y),
 
             transform.position.z
         );

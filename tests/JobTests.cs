@@ -97,7 +97,7 @@ public class JobTests
 
         float passedAt = Game.Times("sound playerPassSound").Single();
         Assert.Contains($"{passedAt:0.00} text Popup(Clone): CASHED +{game.score}", output);
-        Assert.Contains($"{passedAt:0.00} sound comboCashIn1Sound", output);
+        Assert.Contains($"{passedAt:0.00} sound comboCashIn2Sound", output);
         Assert.Contains($"{passedAt:0.00} text ScoreText: SCORE: {game.score}", output);
         Assert.Contains($"{passedAt:0.00} text ComboMultiplierText: 0", output);
         Assert.Contains(Game.Times("sound explosionSound"), time => System.Math.Abs(time - passedAt - 0.5f) < 0.03f);
@@ -112,13 +112,13 @@ public class JobTests
     [Fact]
     public void AnEnemyHitLightsTheFuseAndAnUnreachedBallExplodesAndFailsTheCombo()
     {
-        GameManager game = Game.Start("7 up\n0.1 up fire1\n0.5 up\n6");
+        GameManager game = Game.Start("6 up\n1 up sprint\n1 up left fire1\n0.3 up");
         GameObject ball = game.activeBall;
         GameObject user = game.activePlayer;
-        Game.Play(game, "1");
+        Game.Play(game, "2");
 
         float failedAt = Game.Times("text Popup(Clone): FAILED -").Single();
-        Assert.Contains(Game.Times("text Popup(Clone): COMBO HALVED"), time => time > failedAt - 1.7f && time < failedAt);
+        Assert.Contains(Game.Times("text Popup(Clone): COMBO HALVED"), time => time > failedAt - 2f && time < failedAt - 1.59f);
         Assert.Contains($"{failedAt:0.00} sound comboLoseSound", Game.Output.ToString());
         Assert.Contains($"{failedAt:0.00} sound explosionSound", Game.Output.ToString());
         Assert.False(ball);
@@ -222,6 +222,11 @@ public class JobTests
         GravitonEnemy graviton2 = Game.Spawn(game, district.gravitonSectionPrefab.gravitonEnemyPrefab, new Vector2(-20, 11));
         GravitonEnemy below = Game.Spawn(game, district.gravitonSectionPrefab.gravitonEnemyPrefab, new Vector2(0, -16));
         GravitonEnemy closer = Game.Spawn(game, district.gravitonSectionPrefab.gravitonEnemyPrefab, new Vector2(0, -14));
+        Vector2 ball = game.activeBall.transform.position;
+        HomeboundEnemy homebound = Game.Spawn(game, district.latticeSectionPrefab.homeboundEnemyPrefab, ball + new Vector2(1.5f, 0));
+        Game.Play(game, "0.02");
+        Vector2 hint = homebound.debugHint.transform.position;
+        Assert.True((hint - ball).magnitude < (hint - ball - new Vector2(1.5f, 0)).magnitude);
         Game.Play(game, "0.2");
 
         Game.Near(new Vector2(-3, -3), projectile.GetComponent<Rigidbody2D>().velocity);

@@ -80,25 +80,9 @@ namespace UnityEngine
             this = normalized;
         }
 
-        /// <summary>
-        /// Turns the direction by the share t of the angle between the two, and blends the length.
-        /// </summary>
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
-            t = Mathf.Clamp01(t);
-            float lengthA = a.magnitude;
-            float lengthB = b.magnitude;
-            if (lengthA < 1e-5f || lengthB < 1e-5f)
-            {
-                return a + (b - a) * t;
-            }
-            Vector3 from = a * (1f / lengthA);
-            Vector3 to = b * (1f / lengthB);
-            float dot = Mathf.Clamp(from.x * to.x + from.y * to.y + from.z * to.z, -1f, 1f);
-            float angle = (float)Math.Acos(dot) * t;
-            Vector3 across = (to - from * dot).normalized;
-            Vector3 direction = from * (float)Math.Cos(angle) + across * (float)Math.Sin(angle);
-            return direction * (lengthA + (lengthB - lengthA) * t);
+            return a + (b - a) * Mathf.Clamp01(t);
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
