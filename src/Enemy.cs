@@ -26,9 +26,9 @@ public class Enemy : MonoBehaviour
     {
         float enemyAvoidanceRange = 6;
         float enemyAvoidanceForce = 1000 * 0.6f * GetComponent<Rigidbody2D>().mass;
-        for (int i = gameManager.enemyContainer.transform.childCount, j = 0; j < i; j++)
+        for (int enemyCount = gameManager.enemyContainer.transform.childCount, i = 0; i < enemyCount; i++)
         {
-            GameObject otherEnemy = gameManager.enemyContainer.transform.GetChild(j).gameObject;
+            GameObject otherEnemy = gameManager.enemyContainer.transform.GetChild(i).gameObject;
             if (otherEnemy == gameObject) continue;
 
             Vector2 deltaPos = transform.position - otherEnemy.transform.position;

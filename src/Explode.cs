@@ -30,14 +30,14 @@ public class Explode : MonoBehaviour {
 		float enemiesPushForce = 8f;
 		// Explosive enemies in range are pushed harder the farther they are, and are armed with a
 		// delay that also grows with distance, so nearby ones go off first, setting off a chain.
-		foreach (Transform player in gameManager.enemyContainer.transform) {
-			Explosive	explosive = player.gameObject.GetComponent<Explosive>();
+		foreach (Transform enemy in gameManager.enemyContainer.transform) {
+			Explosive	explosive = enemy.gameObject.GetComponent<Explosive>();
 			if (!explosive)	{ continue; }
-			Vector2 diff = player.position - transform.position;
+			Vector2 diff = enemy.position - transform.position;
 			float	dist = diff.magnitude;
 			if (dist < range)
 			{
-				player.gameObject.GetComponent<Rigidbody2D>().velocity += diff.normalized * (dist / range) * enemiesPushForce;
+				enemy.gameObject.GetComponent<Rigidbody2D>().velocity += diff.normalized * (dist / range) * enemiesPushForce;
                 explosive.Explode(0.6f * (dist / range), range);
 			}
 		}

@@ -13,8 +13,8 @@ public class FootballUtils {
         float ballRadiusPLUSplayerRadius = ball.GetComponent<CircleCollider2D>().radius + player.GetComponent<CircleCollider2D>().radius;
 
         const float percentageOfDistanceRanByPlayerInSprint = 0.9f;
-        float playerSpeedPerFrame = playerConstants.sprintVelocity * percentageOfDistanceRanByPlayerInSprint;
-        float timeStepPerFrame;
+        float playerSpeed = playerConstants.sprintVelocity * percentageOfDistanceRanByPlayerInSprint;
+        float presenceFactor;
 
         float timeToBallPresence = 15f / playerConstants.maxChangeMPS;
         const float maxDeltaT = 0.08f;
@@ -30,9 +30,9 @@ public class FootballUtils {
             // seconds, clamped between 0.01 and 0.08.
             deltaT = Mathf.Max(0.01f, Mathf.Min(0.08f, (distance - 2) * 0.01f));
 
-            timeStepPerFrame = Mathf.Clamp(tPositionPresence / timeToBallPresence, 0f, 1f);
-            playerPos += playerVel * deltaT * (1f - timeStepPerFrame);
-            ballRadiusPLUSplayerRadius += playerSpeedPerFrame * deltaT * timeStepPerFrame;
+            presenceFactor = Mathf.Clamp(tPositionPresence / timeToBallPresence, 0f, 1f);
+            playerPos += playerVel * deltaT * (1f - presenceFactor);
+            ballRadiusPLUSplayerRadius += playerSpeed * deltaT * presenceFactor;
             if (distance <= ballRadiusPLUSplayerRadius) {
                 time = tPositionPresence;
                 break;

@@ -62,8 +62,8 @@ public class HUDDataManager : MonoBehaviour
         scoreText.SetText("SCORE: " + score);
     }
 
-    void SetComboDistanceText(int score) {
-        comboDistanceText.SetText("" + score);
+    void SetComboDistanceText(int distance) {
+        comboDistanceText.SetText("" + distance);
     }
 
     void SetComboMultiplierText(int multiplier) {

@@ -36,14 +36,14 @@ public class HomeboundEnemy : Enemy
             gameManager.AddComboMultiplier(1);
         }
 
-        Vector2 movementDirection = centerPoint + homePositionRelative;
+        Vector2 targetPosition = centerPoint + homePositionRelative;
         if(isDead)
         {
-            movementDirection = (Vector2)transform.position + new Vector2(0.0f, -1.0f);
+            targetPosition = (Vector2)transform.position + new Vector2(0.0f, -1.0f);
         }
         else
         {
-            float distance = (movementDirection - (Vector2)gameManager.activeBall.transform.position).magnitude;
+            float distance = (targetPosition - (Vector2)gameManager.activeBall.transform.position).magnitude;
             // Lead time grows with distance, e.g. 10 units away gives 0.1 + 1.5 = 1.6 seconds of
             // prediction.
             float timeToBall = 0.1f + distance * 0.15f;
@@ -72,12 +72,12 @@ public class HomeboundEnemy : Enemy
                 // factor runs from 1 right at the ball to 0 at the edge, e.g. half distance gives
                 // about 0.41, so closer means more pull toward the ball.
                 float factor = 1.0f - Mathf.Pow(distance/influenceDistance, 0.75f);
-                movementDirection = ballPosition * factor + movementDirection * (1.0f - factor);
+                targetPosition = ballPosition * factor + targetPosition * (1.0f - factor);
             }
         }
 
-        debugHint.transform.position = movementDirection;
-        Vector2 movement = (Vector2)(movementDirection - (Vector2)transform.position);
+        debugHint.transform.position = targetPosition;
+        Vector2 movement = (Vector2)(targetPosition - (Vector2)transform.position);
         // Force direction only; magnitude is fixed by power, so the enemy overshoots and
         // oscillates rather than stopping on the target.
         GetComponent<Rigidbody2D>().AddForce(movement.normalized * Time.fixedDeltaTime * power);

@@ -45,10 +45,9 @@ public class PlayerUserController : MonoBehaviour
 	{
 		if(!gameManager.activeBall) return;
 
-		// These values are radii despite the names; their sum is the contact distance.
-		float ballDiameter = gameManager.activeBall.GetComponent<CircleCollider2D>().radius;
-		float playerDiameter = GetComponent<CircleCollider2D>().radius;
-		float combinedRadius = ballDiameter + playerDiameter;
+		float ballRadius = gameManager.activeBall.GetComponent<CircleCollider2D>().radius;
+		float playerRadius = GetComponent<CircleCollider2D>().radius;
+		float combinedRadius = ballRadius + playerRadius;
 
 		Vector2 myVelocity = GetComponent<Rigidbody2D>().velocity;
 		Vector2 myDirection = myVelocity.normalized;

@@ -23,8 +23,8 @@ public class ProjectileEnemy : Enemy
             gameManager.AddComboMultiplier(1);
         }
 
-        float distance = 5.0f;
-        GetComponent<Rigidbody2D>().velocity = PhysicsUtils.CalculatePhysicsMotion(GetComponent<Rigidbody2D>().velocity, desiredMovement, distance, Time.fixedDeltaTime);
+        float maxChangeMPS = 5.0f;
+        GetComponent<Rigidbody2D>().velocity = PhysicsUtils.CalculatePhysicsMotion(GetComponent<Rigidbody2D>().velocity, desiredMovement, maxChangeMPS, Time.fixedDeltaTime);
 
         base.FixedUpdate();
     }

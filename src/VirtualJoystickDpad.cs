@@ -32,12 +32,12 @@ public class VirtualJoystickDpad : MonoBehaviour, IDragHandler, IPointerUpHandle
 
     public void OnDrag(PointerEventData pointerEventData)
     {
-        Vector2 joystickSize = Vector2.zero;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(joystickImage.rectTransform, pointerEventData.position, pointerEventData.pressEventCamera, out joystickSize);
+        Vector2 localPoint = Vector2.zero;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(joystickImage.rectTransform, pointerEventData.position, pointerEventData.pressEventCamera, out localPoint);
         // Dividing by sizeDelta gives the local point as a fraction of the image size.
-        joystickSize = joystickSize / joystickImage.rectTransform.sizeDelta;
+        localPoint = localPoint / joystickImage.rectTransform.sizeDelta;
 
-        inputDirection = joystickSize;
+        inputDirection = localPoint;
         // The offset of (1, -1) assumes the origin sits at one corner of the image; after that,
         // both axes are clamped to the range -1 to 1.
         inputDirection = inputDirection * 2f + new Vector2(1f, -1f);
