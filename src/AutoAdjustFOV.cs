@@ -10,7 +10,7 @@ public class AutoAdjustFOV : MonoBehaviour
         // don't expand or squeeze the visible width if the aspect ratio
         // bars in too much
         const float badRatioWeight = 0.8f;
-        float ratio = (float)Screen.width / (float)Screen.height;
+        float ratio = (float)Screen.width / Screen.height;
         const float renderHeight = 60f;
 
         // Field of view is mostly fixed at 100, with 20% taken from the height-based term: at a

@@ -28,7 +28,7 @@ public class FootballUtils {
             float distance = (playerPos - ballPos).magnitude;
             // Steps are coarse when far and fine when near: at distance 7 the step is 0.05
             // seconds, clamped between 0.01 and 0.08.
-            deltaT = Mathf.Max(0.01f, Mathf.Min(0.08f, (distance - 2) * 0.01f));
+            deltaT = Mathf.Max(minDeltaT, Mathf.Min(maxDeltaT, (distance - 2) * 0.01f));
 
             presenceFactor = Mathf.Clamp(tPositionPresence / timeToBallPresence, 0f, 1f);
             playerPos += playerVel * deltaT * (1f - presenceFactor);

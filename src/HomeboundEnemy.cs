@@ -77,7 +77,7 @@ public class HomeboundEnemy : Enemy
         }
 
         debugHint.transform.position = targetPosition;
-        Vector2 movement = (Vector2)(targetPosition - (Vector2)transform.position);
+        Vector2 movement = targetPosition - (Vector2)transform.position;
         // Force direction only; magnitude is fixed by power, so the enemy overshoots and
         // oscillates rather than stopping on the target.
         GetComponent<Rigidbody2D>().AddForce(movement.normalized * Time.fixedDeltaTime * power);

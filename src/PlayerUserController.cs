@@ -32,7 +32,6 @@ public class PlayerUserController : MonoBehaviour
 
 	void Update()
 	{
-		Vector2 myDirection = GetComponent<Rigidbody2D>().velocity.normalized;
 		// Release is latched in Update so the pass is not missed between physics steps; it is
 		// consumed only on the next touch.
 		if(Input.GetButtonUp("Fire1") || (gameManager.virtualJoystickButton2 && gameManager.virtualJoystickButton2.isReleased))

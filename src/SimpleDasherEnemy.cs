@@ -59,7 +59,7 @@ public class SimpleDasherEnemy : Enemy
 
                 debugHint.transform.position = newTarget;
 
-                Vector2 movement = (Vector2)(newTarget - (Vector2)transform.position);
+                Vector2 movement = newTarget - (Vector2)transform.position;
                 desiredDirection = movement.normalized;
                 
                 desiredDirection = PhysicsUtils.GetQuantizedDirection(desiredDirection, 1.0f, directions);

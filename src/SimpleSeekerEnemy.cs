@@ -58,7 +58,7 @@ public class SimpleSeekerEnemy : Enemy
 
                 debugHint.transform.position = newTarget;
 
-                Vector2 movement = (Vector2)(newTarget - (Vector2)transform.position);
+                Vector2 movement = newTarget - (Vector2)transform.position;
                 desiredDirection = movement.normalized;
                 
                 desiredDirection = PhysicsUtils.GetQuantizedDirection(desiredDirection, 1.0f, directions);
